@@ -4,9 +4,11 @@ using UnityEngine;
 
 public class NetWorkCheck : MonoBehaviour
 {
+    public string url = "http://google.com";
+
     IEnumerator checkInternetConnection()
     {
-        WWW www = new WWW("http://google.com");
+        WWW www = new WWW(url);
         yield return www;
         if (www.error != null)
         {

@@ -17,6 +17,9 @@ public class TouchChangeScene : MonoBehaviour {
 	}
 
 	public void changeScene(int numSceneHome){
+		MessageDispatcher.SendMessage(this, "PopButton",1, 0);
+		MessageDispatcher.SendMessage(this, "OnSceneOver",1f, 0);
+		Application.LoadLevelAsync(numSceneHome);
 	}
 
 	public void gameSelect(int buttonNumber){

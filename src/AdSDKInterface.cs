@@ -1,0 +1,6 @@
+/// <summary>
+/// An ad network's controller, as AdManager lists them in adSDKList.
+/// </summary>
+public interface AdSDKInterface
+{
+}
