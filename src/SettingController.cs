@@ -111,7 +111,7 @@ public class SettingController : MonoBehaviour {
 			MessageDispatcher.SendMessage(this, "PARENTGATE", "FPSITE", 0.0f);
 
 		} else if(btnName == "rateme"){
-			MessageDispatcher.SendMessage(this, "PARENTGATE", "RATING", 0.0f);
+			MessageDispatcher.SendMessage(this, "PARENTGATE", "RATEME", 0.0f);
 
 		} else if(btnName == "closeSettings"){
 			settingObj.SetActive(false);
