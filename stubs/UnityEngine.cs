@@ -118,6 +118,7 @@ namespace UnityEngine
             {
                 gameObject.SetActive(false);
                 GameObject.all.Remove(gameObject);
+                foreach (var component in gameObject.GetComponents<Component>()) component.destroyed = true;
             }
             o.destroyed = true;
         }
