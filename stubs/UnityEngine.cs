@@ -439,6 +439,7 @@ namespace UnityEngine
     public class AudioSource : Component
     {
         public float volume = 1;
+        // Plays on awake, as the game's music does.
         public bool isPlaying = true;
 
         public void Play()
