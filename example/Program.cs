@@ -21,12 +21,7 @@ public static class Scene
         return gameObject;
     }
 
-    static TextMeshProUGUI MakeText(string name)
-    {
-        var text = Make(name).AddComponent<TextMeshProUGUI>();
-        text.gameObject.SetActive(true);
-        return text;
-    }
+    static TextMeshProUGUI MakeText(string name) => new GameObject(name).AddComponent<TextMeshProUGUI>();
 
     public static void Build(string dataDirectory, string adsUrl, string netUrl)
     {
@@ -67,10 +62,8 @@ public static class Scene
         gate.questionText = MakeText("GateQuestion");
 
         var adsButtons = Make("AdsButtons").AddComponent<ButtonsRemove>();
-        adsButtons.RemoveAdsBtn = Make("RemoveAdsBtn");
-        adsButtons.RestoreAdsBtn = Make("RestoreAdsBtn");
-        adsButtons.RemoveAdsBtn.SetActive(true);
-        adsButtons.RestoreAdsBtn.SetActive(true);
+        adsButtons.RemoveAdsBtn = new GameObject("RemoveAdsBtn");
+        adsButtons.RestoreAdsBtn = new GameObject("RestoreAdsBtn");
 
         var question = Make("Question").AddComponent<QuestionManager>();
         question.QuestionText = MakeText("QuestionText");
@@ -82,9 +75,8 @@ public static class Scene
         var prefab = Make("Sticker");
         prefab.AddComponent<SpriteRenderer>();
         prefab.AddComponent<DragScript>();
-        var character = Make("Character");
+        var character = new GameObject("Character");
         character.AddComponent<Animator>();
-        character.SetActive(true);
         var stickers = Make("Stickers").AddComponent<StickerController>();
         stickers.stickerPrefab = prefab;
         stickers.character = character;
@@ -124,8 +116,9 @@ public static class Scene
         {
             Engine.Run(BugReportScreenshotUtil.ScreenshotCaptureCo());
             Engine.Advance(0);
-            File.WriteAllBytes(Path.Combine(dataDir, "screenshot.png"), BugReportScreenshotUtil.ScreenshotData);
-            Console.WriteLine("[screenshot] " + BugReportScreenshotUtil.ScreenshotData.Length + " bytes in " + Path.Combine(dataDir, "screenshot.png"));
+            string png = Path.Combine(dataDir, "screenshot.png");
+            File.WriteAllBytes(png, BugReportScreenshotUtil.ScreenshotData);
+            Console.WriteLine("[screenshot] " + BugReportScreenshotUtil.ScreenshotData.Length + " bytes in " + png);
         }
         else Tap(words[0], words.Length > 1 ? words[1] : "", rest);
         Engine.Advance(0);
