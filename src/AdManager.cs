@@ -191,6 +191,10 @@ public class AdManager : MonoBehaviour
 
     void Start()
     {
+        if (_instance && this != _instance)
+        {
+            return;
+        }
         _instance = this;
         if (ES2.Exists("RemoveAds"))
         {
@@ -261,7 +265,7 @@ public class AdManager : MonoBehaviour
         {
             WWW myWWW = new WWW(url);
             yield return myWWW;
-            if (myWWW.progress == 1 && IAPIsBought == false)
+            if (myWWW.progress == 1 && IAPIsBought == false && string.IsNullOrEmpty(myWWW.error))
             {
                 JsonString = myWWW.text;
                 LitJson.JsonData data = LitJson.JsonMapper.ToObject(JsonString);
@@ -269,6 +273,10 @@ public class AdManager : MonoBehaviour
                 itemData = LitJson.JsonMapper.ToObject(JsonString);
                 OnDoneLoadedJson();
                 yield break;
+            }
+            else
+            {
+                setupbanner();
             }
         }
     }
@@ -485,6 +493,9 @@ public class AdManager : MonoBehaviour
             }
             else
             {
+                canShowAds = true;
+                isAdsReady = false;
+                adPoints = 0;
                 if (ShowkidozInterstitual != null)
                 {
                     ShowkidozInterstitual();

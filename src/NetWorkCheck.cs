@@ -21,6 +21,7 @@ public class NetWorkCheck : MonoBehaviour
             print("yes net");
             MessageDispatcher.SendMessage(this, "OnNetWorkCheck", true, 0);
         }
+        www.Dispose();
 
     }
 

@@ -7,7 +7,7 @@ public class QuestionManager : MonoBehaviour {
 	public TextMeshProUGUI QuestionText;
 	// Use this for initialization
 
-	void Awake () {
+	void OnEnable () {
 		MessageDispatcher.AddListener ("OnSetQuestion", OnSetQuestion, true);
 	}
 

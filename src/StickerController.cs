@@ -36,6 +36,7 @@ public class StickerController : MonoBehaviour {
 	static StickerController _instance;
 	public int numberOfStickers;
 	List<Sticker> masterStickerList = new List<Sticker>();
+	int placedStickers;
 
 	public List<Sprite> stickerObjects;
 	public GameObject stickerPrefab;
@@ -222,8 +223,8 @@ public class StickerController : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// Appends to masterStickerList, rewrites the file, then load instantiates every entry in the
-	/// file.
+	/// Appends to masterStickerList, rewrites the file, then load instantiates the entries in the
+	/// file that are not placed yet.
 	/// </summary>
 	public void saveSticker( Vector3 stickerLocation, string stickerName){
 		//Save location
@@ -245,7 +246,7 @@ public class StickerController : MonoBehaviour {
 		
 		// File.Create truncates an existing file, so the file holds exactly masterStickerList as
 		// of this call.
-		FileStream file = File.Create(Application.persistentDataPath + "sticker.dat");
+		FileStream file = File.Create(Application.persistentDataPath + "/sticker.dat");
 		StreamWriter writer = new StreamWriter(file);
 		writer.Write(JsonUtility.ToJson(data));
 		writer.Close ();
@@ -257,7 +258,7 @@ public class StickerController : MonoBehaviour {
 	
 	public void save()
 	{
-		FileStream file = File.Open(Application.persistentDataPath + "sticker.dat", FileMode.Open);
+		FileStream file = File.Open(Application.persistentDataPath + "/sticker.dat", FileMode.Open);
 		
 		Sticker newSticker = new Sticker ();
 		
@@ -270,14 +271,14 @@ public class StickerController : MonoBehaviour {
 	
 	public void load()
 	{
-		if (File.Exists(Application.persistentDataPath + "sticker.dat"))
+		if (File.Exists(Application.persistentDataPath + "/sticker.dat"))
 		{
-			FileStream file = File.Open(Application.persistentDataPath + "sticker.dat", FileMode.Open);
+			FileStream file = File.Open(Application.persistentDataPath + "/sticker.dat", FileMode.Open);
 			StreamReader reader = new StreamReader(file);
 			StickerData data = JsonUtility.FromJson<StickerData>(reader.ReadToEnd());
 			reader.Close();
 			
-			for (int i=0; i<data.stickerList.Count; i++)
+			for (int i=placedStickers; i<data.stickerList.Count; i++)
 			{
 				
 				Sticker newSticker = data.stickerList[i];
@@ -289,6 +290,7 @@ public class StickerController : MonoBehaviour {
 				
 				
 			}
+			placedStickers = data.stickerList.Count;
 		}
 	}
 	

@@ -346,7 +346,7 @@ namespace UnityEngine
     }
 
     /// <summary>A GET done when made (file:// URLs are read from disk); error is null when it worked.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public string text, error;
@@ -366,6 +366,9 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
+
+        // The text is all that a request keeps here; there is nothing native to release.
+        public void Dispose() { }
     }
 
     public static class Screen

@@ -99,6 +99,12 @@ public class GameTests : IDisposable
         Assert.True(adManager.OnCheckAds());
         Assert.Contains("[AdMob] interstitial shown", output.ToString());
         Assert.False(adManager.OnCheckAds());
+
+        adManager.AdmobWeight = 0;
+        adManager.KidozWeight = 100;
+        Run("send OnSceneOver 2", "send QUESTIONOVER 3");
+        Assert.True(adManager.OnCheckAds());
+        Assert.False(adManager.OnCheckAds());
     }
 
     [Fact]
@@ -290,14 +296,13 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void SaveStickerWritesTheFileAndPlacesEveryStickerInIt()
+    public void SaveStickerWritesTheFileAndPlacesEachStickerOnce()
     {
         Start();
         Run("Stickers saveSticker 1,2,0 star", "Stickers saveSticker 3,4,0 moon");
-        Assert.True(File.Exists(Application.persistentDataPath + "sticker.dat"));
+        Assert.True(File.Exists(Path.Combine(dir, "sticker.dat")));
         Assert.Equal(new Vector3(3, 4, 0), GameObject.Find("prefabs/moon(Clone)").transform.position);
-        Assert.Equal(2, Regex.Matches(output.ToString(), @"\[prefabs/star\(Clone\)\] at \(1\.00, 2\.00").Count);
-        File.Delete(Application.persistentDataPath + "sticker.dat");
+        Assert.Single(Regex.Matches(output.ToString(), @"\[prefabs/star\(Clone\)\] at \(1\.00, 2\.00"));
     }
 
     [Fact]
