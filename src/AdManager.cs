@@ -25,7 +25,7 @@ public class AdManager : MonoBehaviour
     public delegate void ChartboostControllerDelegate();
     public static event ChartboostControllerDelegate LoadChartboostInterstitual;
     public static event ChartboostControllerDelegate ShowChartboostInterstitual;
-    [HeaderAttribute("weights")]
+    [Header("weights")]
     public int AdmobWeight;
     public int SuperAVideoWeight, KidozWeight, SuperAIntertitialWeight;
     public delegate void SAkidozDelegate();
@@ -35,15 +35,15 @@ public class AdManager : MonoBehaviour
     public static event SAkidozDelegate SuperAStartBanners;
     public static event SAkidozDelegate SAkidozDestroyBanners;
     public static event SAkidozDelegate ShowSuperAVideo;
-    [HeaderAttribute("Times")]
+    [Header("Times")]
     public int numberOfActivitiesBetweenAds, numberOfScenesBetweenAds;
     private int randomAd;
-    [HeaderAttribute("Banner/Interstitial state")]
+    [Header("Banner/Interstitial state")]
     public int questionNumber;
     [SerializeField]
     public bool admobBanner = true;
     public bool saBanner, kidozBanner, canShowAds;
-    [HeaderAttribute("Json")]
+    [Header("Json")]
     public string url, jsonVersion;
     private float adPoints = 0, scenePoints = 0;
     public bool IAPIsBought;
