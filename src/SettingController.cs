@@ -155,10 +155,9 @@ public class SettingController : MonoBehaviour {
 
 		}else if(strPurchaseID == "contactus"){
 			string email = "support@samplestudio.example";
-			string subject = MyEscapeURL("Feedback for " + titleApp);
+			string subject = MyEscapeURL("Feedback for " + titleApp + " Gplay");
 			string body = MyEscapeURL("Your Message:");
 
-			subject = MyEscapeURL("Feedback for " + titleApp + " Gplay");
 			Application.OpenURL("mailto:" + email + "?subject=" + subject + "&body=" + body);
 
 
